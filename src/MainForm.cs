@@ -380,13 +380,12 @@ namespace BackgroundStatusIntervalSettingProgram
 
 			// Version of assembly acquisition
 			Version ver = assembly.GetName().Version;
-			// The version is appended directly after the title, with no separator.
-			this.Text = this.Text + ver.ToString();
+			this.Text = this.Text + " " + ver.ToString();
 
 			// Get the default value from registry
 			int? tmpDefaultIoTimeout = getDefaultIoTimeoutValue();
 			// The built-in 3 is kept when the registry gives no int. This value is what
-			// button_SetDefault_Click compares its read-back against.
+			// ReadOpenTimeoutKey falls back to.
 			defaultIoTimeout = (tmpDefaultIoTimeout == null ? defaultIoTimeout : (int)tmpDefaultIoTimeout);
 		}
 
@@ -486,9 +485,8 @@ namespace BackgroundStatusIntervalSettingProgram
 				// This instance is never disposed, so its printer handle stays open after each
 				// read.
 				Settings p = new Settings(printerName);
-				// This reads IOTimeout, not BackgroundStatusInterval, so the label at first shows
-				// a different setting than the buttons change.
-				retValue = p.IOTimeout;
+				// This reads BackgroundStatusInterval, the setting that the buttons change.
+				retValue = p.BackgroundStatusInterval;
 			}
 			catch
 			{
@@ -539,8 +537,7 @@ namespace BackgroundStatusIntervalSettingProgram
 			{
 				// Same read as in MainForm_Shown, and it throws on an empty list in the same way.
 				int tmpIoTimeout = ReadOpenTimeoutKey((String)comboBox_PrinterNames.Items[0]);
-				// This shows IOTimeout again, overwriting any BackgroundStatusInterval shown after
-				// a button press.
+				// This shows the first printer's BackgroundStatusInterval again.
 				label_CurrentTimeout.Text = tmpIoTimeout.ToString();
 
 				// Put 0 to the numeric up-down controller 
@@ -597,16 +594,14 @@ namespace BackgroundStatusIntervalSettingProgram
 			label_CurrentTimeout.Text = setIntervalValue.ToString();
 
 			// Success check 
-			if(setIntervalValue == defaultIoTimeout)
+			if(setIntervalValue == SETDEFAULT)
 			{
-                // Success means the read-back equals defaultIoTimeout, which may come from the
-                // registry and need not equal SETDEFAULT (3).
+                // Success means the read-back equals the value written, SETDEFAULT (3).
                 MessageBox.Show("Success");
 			}
 			else
 			{
-                // This is reported whenever the stored value differs from defaultIoTimeout, even
-                // if the write of 3 itself succeeded.
+                // This is reported when the read-back differs from the value written.
                 MessageBox.Show("Failure");
 			}
         }

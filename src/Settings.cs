@@ -377,8 +377,6 @@ namespace BackgroundStatusIntervalSettingProgram
         /// </summary>
         public int IOTimeout
         {
-            // MainForm.ReadOpenTimeoutKey reads the printer's current IOTimeout through this
-            // getter.
             get
             {
                 // Check disposed

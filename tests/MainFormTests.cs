@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 namespace BackgroundStatusIntervalSettingProgram.Tests
@@ -47,12 +48,31 @@ namespace BackgroundStatusIntervalSettingProgram.Tests
             return message;
         }
 
+        // Sets the registry's default BackgroundStatusInterval that the form reads, or removes it
+        // for null, and returns the one before. The key is closed at once, as the form's own is.
+        private static object SetRegistryDefault(object value)
+        {
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Print\Printers\"))
+            {
+                object before = key.GetValue("BackgroundStatusInterval");
+                if (value == null)
+                {
+                    key.DeleteValue("BackgroundStatusInterval", false);
+                }
+                else
+                {
+                    key.SetValue("BackgroundStatusInterval", value);
+                }
+                return before;
+            }
+        }
+
         [Fact]
         public void StartShowsTheTitleWithTheVersionAndTheIcon()
         {
             using (MainForm form = Show())
             {
-                Assert.Equal("Background Status Interval Setting Tool1.0.0.0", form.Text);
+                Assert.Equal("Background Status Interval Setting Tool 1.0.0.0", form.Text);
                 Assert.Equal(16, form.Icon.Width);
             }
         }
@@ -78,13 +98,13 @@ namespace BackgroundStatusIntervalSettingProgram.Tests
         public void SelectionShowsThePrintersValueOrTheDefault()
         {
             using (new TestPrinter("TestJ2a", true))
-            using (new TestPrinter("TestJ2b", true, "IOTimeout=7", "BackgroundStatusInterval=7"))
+            using (new TestPrinter("TestJ2b", true, "IOTimeout=5", "BackgroundStatusInterval=0"))
             using (MainForm form = Show())
             {
                 ComboBox list = Field<ComboBox>(form, "comboBox_PrinterNames");
                 Label current = Field<Label>(form, "label_CurrentTimeout");
                 list.SelectedIndex = list.Items.IndexOf("TestJ2b");
-                Assert.Equal("7", current.Text);
+                Assert.Equal("0", current.Text);
                 list.SelectedIndex = list.Items.IndexOf("TestJ2a");
                 Assert.Equal("3", current.Text);
             }
@@ -107,12 +127,21 @@ namespace BackgroundStatusIntervalSettingProgram.Tests
         [InlineData("button_SetDefault", "0", "3")]
         public void ButtonStoresItsValueAndSaysSuccess(string button, string before, string after)
         {
-            using (TestPrinter printer = new TestPrinter("TestJ2", true, "BackgroundStatusInterval=" + before))
-            using (MainForm form = Show())
+            // The registry's default, which success must not depend on
+            object saved = SetRegistryDefault(5);
+            try
             {
-                Assert.Equal("Success", Click(form, button));
-                Assert.Equal(after, printer.Option("BackgroundStatusInterval"));
-                Assert.Equal(after, Field<Label>(form, "label_CurrentTimeout").Text);
+                using (TestPrinter printer = new TestPrinter("TestJ2", true, "BackgroundStatusInterval=" + before))
+                using (MainForm form = Show())
+                {
+                    Assert.Equal("Success", Click(form, button));
+                    Assert.Equal(after, printer.Option("BackgroundStatusInterval"));
+                    Assert.Equal(after, Field<Label>(form, "label_CurrentTimeout").Text);
+                }
+            }
+            finally
+            {
+                SetRegistryDefault(saved);
             }
         }
     }
