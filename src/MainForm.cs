@@ -257,19 +257,18 @@ namespace BackgroundStatusIntervalSettingProgram
             String path = "SYSTEM\\CurrentControlSet\\Control\\Print\\Printers\\";
             String key = "BackgroundStatusInterval";
 
-            // CreateSubKey opens the key for writing and creates it if it is missing, which can
-            // throw without sufficient rights. Any failure simply yields null.
+            // OpenSubKey opens the key for reading only, so a user's rights suffice, and gives null
+            // when the key is missing. Any failure simply yields null.
             try
             {
                 /* Get registry key */
-                Microsoft.Win32.RegistryKey subkey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(path);
+                using (Microsoft.Win32.RegistryKey subkey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path))
+                {
+                    /* Register the registry key value to return object */
+                    ret = (int)subkey.GetValue(key);
 
-                /* Register the registry key value to return object */
-                ret = (int)subkey.GetValue(key);
-
-                // This is skipped when the cast throws, so the key is then left to be released by
-                // garbage collection.
-                subkey.Close();
+                    // The key is closed when this block is left, also when the cast throws.
+                }
             }
             catch 
             { 
