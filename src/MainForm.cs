@@ -382,10 +382,9 @@ namespace BackgroundStatusIntervalSettingProgram
 			this.Text = this.Text + " " + ver.ToString();
 
 			// Get the default value from registry
-			int? tmpDefaultIoTimeout = getDefaultIoTimeoutValue();
 			// The built-in 3 is kept when the registry gives no int. This value is what
 			// ReadOpenTimeoutKey falls back to.
-			defaultIoTimeout = (tmpDefaultIoTimeout == null ? defaultIoTimeout : (int)tmpDefaultIoTimeout);
+			defaultIoTimeout = getDefaultIoTimeoutValue() ?? defaultIoTimeout;
 		}
 
 		/// <summary>
@@ -507,9 +506,8 @@ namespace BackgroundStatusIntervalSettingProgram
 			try
 			{
 				// With an empty list, Items[0] throws, and the catch leaves the label unchanged.
-				int tmpIoTimeout = ReadOpenTimeoutKey((String)comboBox_PrinterNames.Items[0]);
 				// label_CurrentTimeout and the numeric control are created with Visible = false.
-				label_CurrentTimeout.Text = tmpIoTimeout.ToString();
+				label_CurrentTimeout.Text = ReadOpenTimeoutKey((String)comboBox_PrinterNames.Items[0]).ToString();
 
 				// Put 0 to the numeric up-down controller 
 				numericUpDown_Timeout.Value = 0;
@@ -535,9 +533,8 @@ namespace BackgroundStatusIntervalSettingProgram
 			try
 			{
 				// Same read as in MainForm_Shown, and it throws on an empty list in the same way.
-				int tmpIoTimeout = ReadOpenTimeoutKey((String)comboBox_PrinterNames.Items[0]);
 				// This shows the first printer's BackgroundStatusInterval again.
-				label_CurrentTimeout.Text = tmpIoTimeout.ToString();
+				label_CurrentTimeout.Text = ReadOpenTimeoutKey((String)comboBox_PrinterNames.Items[0]).ToString();
 
 				// Put 0 to the numeric up-down controller 
 				numericUpDown_Timeout.Value = 0;
@@ -563,9 +560,8 @@ namespace BackgroundStatusIntervalSettingProgram
 			{
 				// The text of the selected item is the printer name, because the items are added
 				// as names.
-				int tmpIoTimeout = ReadOpenTimeoutKey(printerName);
 				// The label is updated only when no exception occurs.
-				label_CurrentTimeout.Text = tmpIoTimeout.ToString();
+				label_CurrentTimeout.Text = ReadOpenTimeoutKey(printerName).ToString();
 
 				// Put 0 to the numeric up-down controller 
 				numericUpDown_Timeout.Value = 0;
