@@ -225,13 +225,13 @@ namespace BackgroundStatusIntervalSettingProgram
         
 
         // Recommended value of "BackgroundStatusInterval"
-        private const int recommendIoTimeout = 0; 
+        private const int recommendBackgroundStatusInterval = 0; 
         
         // Upper limit : "BackgroundStatusInterval" (for input)
-        private const int MAX_IOTIMEOUT = 15;
+        private const int MAX_BACKGROUND_STATUS_INTERVAL = 15;
         
         // Lower limit : "BackgroundStatusInterval" 
-        private const int MIN_IOTIMEOUT = 0;
+        private const int MIN_BACKGROUND_STATUS_INTERVAL = 0;
         
         // value of "BackgroundStatusInterval" (turn off)
         private const int INVALID = 0;
@@ -240,13 +240,13 @@ namespace BackgroundStatusIntervalSettingProgram
         private const int SETDEFAULT = 3; 
         
         // Default value of "BackgroundStatusInterval"  
-        private int defaultIoTimeout = 3;
+        private int defaultBackgroundStatusInterval = 3;
 
         /// <summary>
         /// Get value of registry key 
         /// </summary>
         /// <returns>The value of the registry key</returns>
-        private int? getDefaultIoTimeoutValue()
+        private int? getDefaultBackgroundStatusIntervalValue()
         {
             // Stays null when the key is missing, when its value is absent, or when it is not an
             // int, because the cast then throws inside the try.
@@ -383,8 +383,8 @@ namespace BackgroundStatusIntervalSettingProgram
 
 			// Get the default value from registry
 			// The built-in 3 is kept when the registry gives no int. This value is what
-			// ReadOpenTimeoutKey falls back to.
-			defaultIoTimeout = getDefaultIoTimeoutValue() ?? defaultIoTimeout;
+			// ReadBackgroundStatusIntervalKey falls back to.
+			defaultBackgroundStatusInterval = getDefaultBackgroundStatusIntervalValue() ?? defaultBackgroundStatusInterval;
 		}
 
 		/// <summary>
@@ -472,10 +472,10 @@ namespace BackgroundStatusIntervalSettingProgram
         /// </summary>
         /// <param name="printerName">printer name</param>
         /// <returns>Set up value of registry </returns>
-        private int ReadOpenTimeoutKey(string printerName)
+        private int ReadBackgroundStatusIntervalKey(string printerName)
 		{
 			// If the read fails, the displayed value falls back to the registry-derived default.
-			int retValue = defaultIoTimeout;
+			int retValue = defaultBackgroundStatusInterval;
 
 			// Create the Settings class instance. Provide the printer name.
 			try
@@ -507,7 +507,7 @@ namespace BackgroundStatusIntervalSettingProgram
 			{
 				// With an empty list, Items[0] throws, and the catch leaves the label unchanged.
 				// label_CurrentTimeout and the numeric control are created with Visible = false.
-				label_CurrentTimeout.Text = ReadOpenTimeoutKey((String)comboBox_PrinterNames.Items[0]).ToString();
+				label_CurrentTimeout.Text = ReadBackgroundStatusIntervalKey((String)comboBox_PrinterNames.Items[0]).ToString();
 
 				// Put 0 to the numeric up-down controller 
 				numericUpDown_Timeout.Value = 0;
@@ -534,7 +534,7 @@ namespace BackgroundStatusIntervalSettingProgram
 			{
 				// Same read as in MainForm_Shown, and it throws on an empty list in the same way.
 				// This shows the first printer's BackgroundStatusInterval again.
-				label_CurrentTimeout.Text = ReadOpenTimeoutKey((String)comboBox_PrinterNames.Items[0]).ToString();
+				label_CurrentTimeout.Text = ReadBackgroundStatusIntervalKey((String)comboBox_PrinterNames.Items[0]).ToString();
 
 				// Put 0 to the numeric up-down controller 
 				numericUpDown_Timeout.Value = 0;
@@ -561,7 +561,7 @@ namespace BackgroundStatusIntervalSettingProgram
 				// The text of the selected item is the printer name, because the items are added
 				// as names.
 				// The label is updated only when no exception occurs.
-				label_CurrentTimeout.Text = ReadOpenTimeoutKey(printerName).ToString();
+				label_CurrentTimeout.Text = ReadBackgroundStatusIntervalKey(printerName).ToString();
 
 				// Put 0 to the numeric up-down controller 
 				numericUpDown_Timeout.Value = 0;
