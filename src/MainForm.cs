@@ -240,7 +240,7 @@ namespace BackgroundStatusIntervalSettingProgram
         private const int SETDEFAULT = 3; 
         
         // Default value of "BackgroundStatusInterval"  
-        private int defaultBackgroundStatusInterval = 3;
+        private int defaultBackgroundStatusInterval = SETDEFAULT;
 
         /// <summary>
         /// Get value of registry key 
